@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class SelfDestruct : MonoBehaviour
+{
+    public float time;
+
+    // Use this for initialization
+    void Start()
+    {
+        Destroy(gameObject, time);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}
