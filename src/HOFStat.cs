@@ -31,7 +31,7 @@ public class HOFStat {
 
     /// <summary>
     /// Counts start at zero, while ratios and ranks start at -1, so an unfilled value differs from
-    /// a real one; scorePerHit is the one ratio that starts at 0.
+    /// a real one.
     /// </summary>
     public HOFStat() {
         totalScore = 0;
@@ -41,7 +41,7 @@ public class HOFStat {
         totalHits = 0;
         totalMisses = 0;
         totalNotes = 0;
-        scorePerHit = 0;
+        scorePerHit = -1;
         accuracy = -1;
         excellentFraction = -1;
         goodFraction = -1;

@@ -175,7 +175,7 @@ namespace BeldaFen.Music {
         // Use this for initialization
         void Start() {
             currentGameLevel = LevelManager.Instance.selectedLevel;
-            currentPart = LevelManager.Instance.selectedLevel.default_part;
+            currentPart = LevelManager.Instance.selectedPartID;
 
             DownloadTrack(currentGameLevel.identifier);
             

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a component as an item; ItemBase implements it.
+/// </summary>
+public interface IItem
+{
+}
