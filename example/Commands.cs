@@ -54,19 +54,13 @@ public static class Commands
         return float.Parse(s, CultureInfo.InvariantCulture);
     }
 
-    // The component on the newest active object of that name.
+    // The component on the newest active object of that name; "NAME#N" picks the Nth of them in show's order.
     static T Find<T>(string name) where T : Component
     {
-        var objects = Host.Objects();
-        for (int i = objects.Count - 1; i >= 0; i--)
-        {
-            T component = objects[i].name == name && objects[i].activeInHierarchy ? objects[i].GetComponent<T>() : null;
-            if (component != null)
-            {
-                return component;
-            }
-        }
-        return null;
+        string[] nameIndex = name.Split('#');
+        var found = Host.Objects().FindAll(o => o.name == nameIndex[0] && o.activeInHierarchy && o.GetComponent<T>() != null);
+        int index = nameIndex.Length > 1 ? int.Parse(nameIndex[1]) - 1 : found.Count - 1;
+        return index >= 0 && index < found.Count ? found[index].GetComponent<T>() : null;
     }
 
     static void Show(TextWriter output)

@@ -270,7 +270,7 @@ namespace UnityEngine
 
         public static void Touch(Vector2 screenPixels)
         {
-            pendingTouches.Add(new Touch { position = screenPixels, phase = TouchPhase.Began, fingerId = pendingTouches.Count, tapCount = 1 });
+            pendingTouches.Add(new Touch { position = screenPixels, phase = TouchPhase.Began, fingerId = pendingTouches.Count });
         }
 
         public static List<GameObject> Objects()
@@ -298,10 +298,6 @@ namespace UnityEngine
                 if (g != null && g.enabled && !g.interactable)
                 {
                     return "locked by CanvasGroup \"" + t.name + "\"";
-                }
-                if (g != null && g.ignoreParentGroups)
-                {
-                    break;
                 }
             }
             return null;
@@ -335,7 +331,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Host.time; } }
         public static float deltaTime { get { return (float)Host.Step; } }
-        public static float unscaledDeltaTime { get { return (float)Host.Step; } }
         public static int frameCount { get { return Host.frame; } }
     }
 
@@ -373,11 +368,6 @@ namespace UnityEngine
             Host.Log("[log] " + Text(message));
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             Log(string.Format(format, args));
@@ -388,24 +378,9 @@ namespace UnityEngine
             Host.Log("[warning] " + Text(message));
         }
 
-        public static void LogWarningFormat(string format, params object[] args)
-        {
-            LogWarning(string.Format(format, args));
-        }
-
         public static void LogError(object message)
         {
             Host.Log("[error] " + Text(message));
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            LogError(string.Format(format, args));
-        }
-
-        public static void LogException(Exception exception)
-        {
-            Host.LogException(exception);
         }
 
         static string Text(object message)
@@ -430,9 +405,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return sceneName; } }
         public int buildIndex { get { return sceneName == null ? -1 : index; } }
-        public bool IsValid() { return sceneName != null; }
-        public bool isLoaded { get { return sceneName != null && sceneName == Host.activeScene.name; } }
-        public override string ToString() { return sceneName ?? ""; }
     }
 
     public enum LoadSceneMode
@@ -459,16 +431,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             return Host.RequestLoad(null, sceneBuildIndex);
-        }
-
-        public static void LoadScene(string sceneName)
-        {
-            LoadSceneAsync(sceneName);
-        }
-
-        public static void LoadScene(int sceneBuildIndex)
-        {
-            LoadSceneAsync(sceneBuildIndex);
         }
 
         internal static void Raise(Scene old, Scene loaded)

@@ -27,11 +27,6 @@ namespace UnityEngine
             return o;
         }
 
-        public int GetInstanceID()
-        {
-            return id;
-        }
-
         public static bool operator ==(Object a, Object b)
         {
             bool aNull = a is null || a.destroyed;
@@ -76,11 +71,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Life.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -92,31 +82,14 @@ namespace UnityEngine
             go.keep = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (Component c in Host.components)
-            {
-                if (c is T && !c.destroyed && c.gameObject.activeInHierarchy)
-                {
-                    return (T)(Object)c;
-                }
-            }
-            return null;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return Life.Clone(original, null, false);
+            return Life.Clone(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return Life.Clone(original, parent, false);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return Life.Clone(original, parent, worldPositionStays);
+            return Life.Clone(original, parent);
         }
     }
 
@@ -141,23 +114,10 @@ namespace UnityEngine
             Host.objects.Add(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type c in components)
-            {
-                AddComponent(c);
-            }
-        }
-
         public Transform transform { get { return t; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
         public bool activeInHierarchy { get { return active && (t.parent is null || t.parent.gameObject.activeInHierarchy); } }
-
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
 
         public void SetActive(bool value)
         {
@@ -261,19 +221,6 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform p = t; !(p is null); p = p.parent)
-            {
-                T c = p.gameObject.GetComponent<T>();
-                if (c != null)
-                {
-                    return c;
-                }
-            }
-            return default(T);
-        }
-
         public static GameObject Find(string name)
         {
             foreach (GameObject go in Host.objects)
@@ -284,23 +231,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject go in Host.objects)
-            {
-                if (!go.destroyed && go.tag == tag && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
         }
     }
 
@@ -327,13 +257,11 @@ namespace UnityEngine
             set { go.name = value; }
         }
 
-        public bool CompareTag(string tag) { return go.tag == tag; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
     public class Behaviour : Component
@@ -375,7 +303,7 @@ namespace UnityEngine
         {
             if (!go.activeInHierarchy || destroyed)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
                 return null;
             }
             Coroutine co = new Coroutine { owner = this };
@@ -383,25 +311,6 @@ namespace UnityEngine
             Host.coroutines.Add(co);
             co.Step();
             return co;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine co in Host.coroutines)
-            {
-                if (co.owner == this && co.stack.Contains(routine))
-                {
-                    co.done = true;
-                }
-            }
         }
 
         public void StopAllCoroutines()
@@ -419,24 +328,9 @@ namespace UnityEngine
         {
             Host.invokes.Add(new Host.Invocation { target = this, method = methodName, due = Host.time + time, frame = Host.frame + 1 });
         }
-
-        public void CancelInvoke()
-        {
-            Host.invokes.RemoveAll(i => ReferenceEquals(i.target, this));
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Host.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Host.invokes.Exists(i => ReferenceEquals(i.target, this) && i.method == methodName);
-        }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal List<Transform> children = new List<Transform>();
@@ -448,11 +342,6 @@ namespace UnityEngine
             get { return parentT; }
             set { SetParent(value, true); }
         }
-
-        public Transform root { get { return parentT is null ? this : parentT.root; } }
-        public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-        public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public Vector3 position
         {
@@ -536,7 +425,6 @@ namespace UnityEngine
         internal string scene;
         public bool isDone { get; internal set; }
         public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -637,7 +525,7 @@ namespace UnityEngine
     internal static class Life
     {
         static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
-        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         static MethodInfo Find(Type type, string name, int args)
         {
@@ -844,7 +732,7 @@ namespace UnityEngine
             Host.invokes.RemoveAll(i => ReferenceEquals(i.target, c));
         }
 
-        internal static T Clone<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+        internal static T Clone<T>(T original, Transform parent) where T : Object
         {
             if (original == null)
             {
@@ -866,8 +754,7 @@ namespace UnityEngine
                 }
             }
             root.name = source.name + "(Clone)";
-            root.transform.localPosition = parent is null ? source.transform.position
-                : worldPositionStays ? source.transform.position - parent.position : source.transform.localPosition;
+            root.transform.localPosition = parent is null ? source.transform.position : source.transform.localPosition;
             if (!(parent is null))
             {
                 root.transform.parentT = parent;

@@ -7,14 +7,11 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public Vector2 velocity;
-        public bool isKinematic;
-        public float gravityScale = 1f;
     }
 
     public class Collider2D : Behaviour
     {
         public Vector2 offset;
-        public bool isTrigger;
 
         internal virtual bool Contains(Vector2 p) { return false; }
         internal virtual bool Overlaps(Collider2D other) { return false; }
@@ -57,16 +54,6 @@ namespace UnityEngine
         }
     }
 
-    public static class LayerMask
-    {
-        static string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-        public static int NameToLayer(string layerName)
-        {
-            return System.Array.IndexOf(names, layerName);
-        }
-    }
-
     public static class Physics2D
     {
         public const int IgnoreRaycastLayer = 1 << 2;
@@ -91,11 +78,6 @@ namespace UnityEngine
             {
                 ignored.Remove(key);
             }
-        }
-
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2)
-        {
-            return ignored.Contains(Key(collider1, collider2));
         }
 
         // Only point queries: the collider under origin (a zero direction, as the game asks).
@@ -202,15 +184,12 @@ namespace UnityEngine
     {
         public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public int tapCount;
         public TouchPhase phase;
     }
 
     public static class Input
     {
         public static int touchCount { get { return Host.touches.Count; } }
-        public static Touch[] touches { get { return Host.touches.ToArray(); } }
 
         public static Touch GetTouch(int index)
         {
@@ -221,10 +200,7 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0,
-        Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 
     public class Camera : Behaviour
@@ -238,7 +214,7 @@ namespace UnityEngine
             {
                 foreach (Component c in Host.components)
                 {
-                    if (c is Camera && ((Camera)c).isActiveAndEnabled && c.CompareTag("MainCamera"))
+                    if (c is Camera && ((Camera)c).isActiveAndEnabled && c.tag == "MainCamera")
                     {
                         return (Camera)c;
                     }
@@ -254,14 +230,6 @@ namespace UnityEngine
             float aspect = (float)Screen.width / Screen.height;
             return new Vector3(at.x + (position.x / Screen.width * 2f - 1f) * orthographicSize * aspect,
                 at.y + (position.y / Screen.height * 2f - 1f) * orthographicSize, at.z + position.z);
-        }
-
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 at = transform.position;
-            float aspect = (float)Screen.width / Screen.height;
-            return new Vector3(((position.x - at.x) / (orthographicSize * aspect) + 1f) * 0.5f * Screen.width,
-                ((position.y - at.y) / orthographicSize + 1f) * 0.5f * Screen.height, position.z - at.z);
         }
     }
 }
