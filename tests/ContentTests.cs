@@ -44,7 +44,7 @@ public class ContentTests
         w.Do("click News", "wait 1");
         Assert.Equal("News Cell(Clone) [button: clickable]|Title: New levels|Subtitle: Two premium levels are out|"
             + "News Cell(Clone) [button: not interactable]|Title: Welcome|Subtitle: Thanks for playing", Seen(w, "/News Table/"));
-        Assert.Equal(new[] { "news", null }, w.All<NewsCell>().Where(c => c.news != null).Select(c => c.iconImage.overrideSprite?.name));
+        Assert.Equal(new[] { "news", null }, w.All<NewsCell>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.iconImage.overrideSprite?.name));
         w.Do("click News Cell(Clone)#1", "wait 1");
         Assert.Equal("Title: New levels|Close News [button: clickable]|Details: Play the new premium levels from the level list.", Seen(w, "News Popup(Clone)/"));
         w.Do("click Close News", "wait 1");

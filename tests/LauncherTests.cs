@@ -33,6 +33,7 @@ public class LauncherTests
                 fills.Add(fill.Success ? float.Parse(fill.Groups[1].Value, CultureInfo.InvariantCulture) : 1f);
             }
             Assert.Equal(loadingTexts.OrderBy(t => t), texts.OrderBy(t => t));
+            Assert.NotEqual(loadingTexts, texts);
             Assert.True(fills[0] > 0 && fills[0] < 0.5f);
             Assert.Equal(fills.OrderBy(f => f), fills);
             Assert.DoesNotContain("Loading Popup", w.Show());

@@ -665,6 +665,10 @@ namespace UnityEngine
                 Send(c, "OnDisable");
             }
             (c as MonoBehaviour)?.StopAllCoroutines();
+            if (c is Rigidbody2D)
+            {
+                ((Rigidbody2D)c).velocity = Vector2.zero;
+            }
         }
 
         internal static void DestroyNow(Object obj)
