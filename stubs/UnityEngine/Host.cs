@@ -270,7 +270,7 @@ namespace UnityEngine
 
         public static void Touch(Vector2 screenPixels)
         {
-            pendingTouches.Add(new Touch { position = screenPixels, phase = TouchPhase.Began, fingerId = pendingTouches.Count });
+            pendingTouches.Add(new Touch { position = screenPixels, phase = TouchPhase.Began });
         }
 
         public static List<GameObject> Objects()
@@ -331,7 +331,6 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Host.time; } }
         public static float deltaTime { get { return (float)Host.Step; } }
-        public static int frameCount { get { return Host.frame; } }
     }
 
     public static class AudioSettings
@@ -417,11 +416,6 @@ namespace UnityEngine.SceneManagement
     {
         public static event UnityEngine.Events.UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityEngine.Events.UnityAction<Scene, Scene> activeSceneChanged;
-
-        public static Scene GetActiveScene()
-        {
-            return Host.activeScene;
-        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {

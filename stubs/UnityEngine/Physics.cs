@@ -46,7 +46,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public Transform transform { get { return collider == null ? null : collider.transform; } }
-        public Vector2 point { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit)
         {
@@ -56,8 +55,8 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
+        // The engine's "Ignore Raycast" layer.
+        const int IgnoreRaycastLayer = 2;
         static Dictionary<long, (Collider2D a, Collider2D b)> touching = new Dictionary<long, (Collider2D, Collider2D)>();
         static HashSet<long> ignored = new HashSet<long>();
 
@@ -81,13 +80,13 @@ namespace UnityEngine
         }
 
         // Only point queries: the collider under origin (a zero direction, as the game asks).
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
             foreach (Collider2D c in Live())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Contains(origin))
+                if (c.gameObject.layer != IgnoreRaycastLayer && c.Contains(origin))
                 {
-                    return new RaycastHit2D { collider = c, point = origin };
+                    return new RaycastHit2D { collider = c };
                 }
             }
             return new RaycastHit2D();
@@ -182,7 +181,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
