@@ -6,34 +6,24 @@ using Xunit;
 
 public class ContentTests
 {
-    // The shown lines under a path, each cut to its last object's name: "Title: Welcome|...".
-    static string Seen(World w, string under)
-    {
-        return string.Join("|", w.Show().Split('\n').Where(l => l.Contains(under)).Select(l =>
-        {
-            int end = new[] { l.IndexOf(": "), l.IndexOf(" ["), l.Length }.Where(i => i >= 0).Min();
-            return l.Substring(l.LastIndexOf('/', end - 1) + 1);
-        }));
-    }
-
     [Fact]
     public void J8_Hall_of_fame_sorts_boards_fills_own_cells_and_update_time_or_prompt_without_own_stats()
     {
         using var w = new World();
         w.SignIn();
         w.Do("click Hall of Fame", "wait 1");
-        Assert.Equal("Rank: 1|Name: Bram|Stat: 40,000|Rank: 2|Name: Aria|Stat: 25,000|Rank: 3|Name: Player One|Stat: 15,000", Seen(w, "/Total Score Table/"));
-        Assert.Equal("Rank: 1|Name: Player One|Stat: 300.0|Rank: 2|Name: Aria|Stat: 250.0|Rank: 3|Name: Bram|Stat: 200.0", Seen(w, "/Score Per Hit Table/"));
-        Assert.Equal("Rank: 1|Name: Player One|Stat: 96.2%|Rank: 2|Name: Aria|Stat: 90.9%|Rank: 3|Name: Bram|Stat: 80.0%", Seen(w, "/Accuracy Table/"));
-        Assert.Equal("Rank: 3|Name: Player One|Stat: 15,000|Rank: 1|Name: Player One|Stat: 300.0|Rank: 1|Name: Player One|Stat: 96.2%", Seen(w, "/Own "));
-        Assert.Equal($"Updated Time: Last updated: {new DateTime(2019, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime():yyyy/MM/dd H:mm:ss}", Seen(w, "/Updated Time"));
+        Assert.Equal("Rank: 1|Name: Bram|Stat: 40,000|Rank: 2|Name: Aria|Stat: 25,000|Rank: 3|Name: Player One|Stat: 15,000", w.Seen("/Total Score Table/"));
+        Assert.Equal("Rank: 1|Name: Player One|Stat: 300.0|Rank: 2|Name: Aria|Stat: 250.0|Rank: 3|Name: Bram|Stat: 200.0", w.Seen("/Score Per Hit Table/"));
+        Assert.Equal("Rank: 1|Name: Player One|Stat: 96.2%|Rank: 2|Name: Aria|Stat: 90.9%|Rank: 3|Name: Bram|Stat: 80.0%", w.Seen("/Accuracy Table/"));
+        Assert.Equal("Rank: 3|Name: Player One|Stat: 15,000|Rank: 1|Name: Player One|Stat: 300.0|Rank: 1|Name: Player One|Stat: 96.2%", w.Seen("/Own "));
+        Assert.Equal($"Updated Time: Last updated: {new DateTime(2019, 1, 1, 0, 0, 0, DateTimeKind.Utc).ToLocalTime():yyyy/MM/dd H:mm:ss}", w.Seen("/Updated Time"));
 
         w.Reply("GET_HALL_OF_FAME", "{\"scriptData\":{\"updated_time\":0,\"selfName\":\"Newbie\",\"HOFStats\":[]}}");
         w.Restart();
         w.Do("wait 12", "click Hall of Fame", "wait 1");
-        Assert.Equal("", Seen(w, "Table/HOF Cell"));
-        Assert.Equal("Rank: -|Name: Newbie|Stat: 0|Rank: -1|Name: Newbie|Stat: -|Rank: -1|Name: Newbie|Stat: -", Seen(w, "/Own "));
-        Assert.Equal("Updated Time: Play more games to participate in global leaderboard", Seen(w, "/Updated Time"));
+        Assert.Equal("", w.Seen("Table/HOF Cell"));
+        Assert.Equal("Rank: -|Name: Newbie|Stat: 0|Rank: -1|Name: Newbie|Stat: -|Rank: -1|Name: Newbie|Stat: -", w.Seen("/Own "));
+        Assert.Equal("Updated Time: Play more games to participate in global leaderboard", w.Seen("/Updated Time"));
     }
 
     [Fact]
@@ -43,13 +33,13 @@ public class ContentTests
         w.SignIn();
         w.Do("click News", "wait 1");
         Assert.Equal("News Cell(Clone) [button: clickable]|Title: New levels|Subtitle: Two premium levels are out|"
-            + "News Cell(Clone) [button: not interactable]|Title: Welcome|Subtitle: Thanks for playing", Seen(w, "/News Table/"));
+            + "News Cell(Clone) [button: not interactable]|Title: Welcome|Subtitle: Thanks for playing", w.Seen("/News Table/"));
         Assert.Equal(new[] { "news", null }, w.All<NewsCell>().Where(c => c.gameObject.activeInHierarchy).Select(c => c.iconImage.overrideSprite?.name));
         w.Do("click News Cell(Clone)#1", "wait 1");
-        Assert.Equal("Title: New levels|Close News [button: clickable]|Details: Play the new premium levels from the level list.", Seen(w, "News Popup(Clone)/"));
+        Assert.Equal("Title: New levels|Close News [button: clickable]|Details: Play the new premium levels from the level list.", w.Seen("News Popup(Clone)/"));
         w.Do("click Close News", "wait 1");
         Assert.Equal("refused: not interactable\n", w.Do("click News Cell(Clone)#2", "wait 1"));
-        Assert.Equal("", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("", w.Seen("Popup(Clone)/"));
     }
 
     [Fact]
@@ -60,12 +50,12 @@ public class ContentTests
         w.Do("click Store", "wait 1");
         Assert.True(w.Logged("GET_IAP_LIST"));
         Assert.Equal("Title: diamonds_100|Description: Description of diamonds_100|Price: Price of diamonds_100|Buy [button: clickable]|"
-            + "Title: diamonds_500|Description: Description of diamonds_500|Price: Price of diamonds_500|Buy [button: clickable]", Seen(w, "/IAP Table/"));
+            + "Title: diamonds_500|Description: Description of diamonds_500|Price: Price of diamonds_500|Buy [button: clickable]", w.Seen("/IAP Table/"));
         w.Do("click Buy#2");
-        Assert.Equal("Title: Connecting to store...", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Connecting to store...", w.Seen("Popup(Clone)/"));
         w.Do("wait 1");
         Assert.True(w.Logged("InitiatePurchase diamonds_500: declined"));
-        Assert.Equal("Title: Purchase failed.|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Purchase failed.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
         w.Do("click OK", "wait 1");
 
         IAPManager iap = w.Find<IAPManager>();
@@ -77,7 +67,7 @@ public class ContentTests
         Assert.True(w.Logged("GooglePlayBuyGoodsRequest {\"signature\":\"sig\",\"signedData\":\"signed-data\"}"));
         Assert.True(w.Logged("ConfirmPendingPurchase diamonds_100"));
         Assert.Equal(player + 1, w.Count("AccountDetailsRequest"));
-        Assert.Equal("Title: The item has been bought.|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: The item has been bought.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
     }
 
     [Fact]
@@ -86,12 +76,12 @@ public class ContentTests
         using var w = new World();
         w.SignIn();
         w.Do("click Store", "wait 1");
-        Assert.Equal("Rewarded Ad [button: clickable]|Watch Ad [button: clickable]|Ad Diamonds: 5", Seen(w, "/Rewarded Ad"));
+        Assert.Equal("Rewarded Ad [button: clickable]|Watch Ad [button: clickable]|Ad Diamonds: 5", w.Seen("/Rewarded Ad"));
         AudioSource music = w.Find<BGMManager>().GetComponent<AudioSource>();
         int player = w.Count("AccountDetailsRequest");
         w.Reply("CHECK_AD_DIAMONDS", "{\"scriptData\":{\"adDiamonds\":0}}");
         w.Do("click Watch Ad");
-        Assert.Equal("Title: Loading your rewards...", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Loading your rewards...", w.Seen("Popup(Clone)/"));
         w.Do("wait 0.6");
         Assert.True(w.Logged("Reward video started playing"));
         Assert.False(music.isPlaying);
@@ -99,12 +89,12 @@ public class ContentTests
         Assert.True(music.isPlaying);
         Assert.True(w.Logged("REWARD_DIAMONDS {\"REQUEST_REASON\":\"ad\"}"));
         Assert.Equal(player + 1, w.Count("AccountDetailsRequest"));
-        Assert.Equal("Title: You got 5 diamonds for watching the video.|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
-        Assert.Equal("Rewarded Ad [button: locked by CanvasGroup \"Main Canvas\"]|Watch Ad [button: locked by CanvasGroup \"Main Canvas\"]", Seen(w, "/Rewarded Ad"));
+        Assert.Equal("Title: You got 5 diamonds for watching the video.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
+        Assert.Equal("Rewarded Ad [button: locked by CanvasGroup \"Main Canvas\"]|Watch Ad [button: locked by CanvasGroup \"Main Canvas\"]", w.Seen("/Rewarded Ad"));
 
         w.Find<AdManager>().rewardedVideoAdUnitId = "";
         w.Do("click OK", "wait 1", "click Rewarded Ad", "wait 1");
-        Assert.Equal("Title: Rewarded video currently not available. Please try again later.|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Rewarded video currently not available. Please try again later.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
         Assert.Equal(1, w.Count("REWARD_DIAMONDS"));
     }
 

@@ -7,16 +7,6 @@ using Xunit;
 
 public class LevelTests
 {
-    // The shown lines under a path, each cut to its last object's name: "Title: Normal Level|...".
-    static string Seen(World w, string under)
-    {
-        return string.Join("|", w.Show().Split('\n').Where(l => l.Contains(under)).Select(l =>
-        {
-            int end = new[] { l.IndexOf(": "), l.IndexOf(" ["), l.Length }.Where(i => i >= 0).Min();
-            return l.Substring(l.LastIndexOf('/', end - 1) + 1);
-        }));
-    }
-
     [Fact]
     public void J5_Level_list_shows_every_kind_locked_owned_priced_and_debug_only_in_debug_build()
     {
@@ -25,7 +15,7 @@ public class LevelTests
             using var w = new World();
             Debug.isDebugBuild = debug;
             w.SignIn();
-            string normal = Seen(w, "/Levels Table/"), premium = Seen(w, "/Premium Levels Table/");
+            string normal = w.Seen("/Levels Table/"), premium = w.Seen("/Premium Levels Table/");
             Assert.StartsWith("Level Item(Clone) [button: clickable]|Title: Normal Level|Composer: Composer|Required Level: 1|Part: Right Hand|Play [button: clickable]|Text: Play|"
                 + "Level Item(Clone) [button: not interactable]|Title: Locked Level|Composer: Composer|Required Level: 10|Part: Right Hand|Play [button: not interactable]|Text: Locked", normal);
             Assert.Equal(debug, normal.Contains("Title: Debug Level"));
@@ -34,7 +24,7 @@ public class LevelTests
                 + "Premium Level Item(Clone) [button: clickable]|Title: Diamond Premium Level|Composer: Composer|Required Level: 3|Part: Left Hand|Premium Play [button: clickable]|Price: 500|"
                 + "Premium Level Item(Clone) [button: clickable]|Title: Coming Soon Premium Level|Composer: Composer|Required Level: 1|Part: Right Hand|Premium Play [button: clickable]|Price: Coming Soon|"
                 + "Premium Level Item(Clone) [button: not interactable]|Title: Locked Premium Level|Composer: Composer|Required Level: 10|Part: Right Hand|Premium Play [button: not interactable]|Play Text: Locked", premium);
-            Assert.Equal("Event Level Item(Clone) [button: clickable]|Title: Event Level|Composer: Composer|Required Level: |Part: Right Hand|Event Play [button: clickable]|Text: Play", Seen(w, "/Event Levels Table/"));
+            Assert.Equal("Event Level Item(Clone) [button: clickable]|Title: Event Level|Composer: Composer|Required Level: |Part: Right Hand|Event Play [button: clickable]|Text: Play", w.Seen("/Event Levels Table/"));
             var items = w.All<PremiumLevelListItem>().Where(i => i.level != null).ToDictionary(i => i.level.identifier);
             Assert.Same(items["premium-coin"].coinSprite, items["premium-coin"].currencyImage.sprite);
             Assert.Same(items["premium-diamond"].diamondSprite, items["premium-diamond"].currencyImage.sprite);
@@ -47,9 +37,9 @@ public class LevelTests
         using var w = new World();
         w.SignIn();
         w.Do("click Play#1", "wait 1");
-        Assert.Equal("Title: Top Musicians|Start [button: clickable]|Part: right-hand|Next Part [button: clickable]", Seen(w, "Level Loadout Popup(Clone)/"));
+        Assert.Equal("Title: Top Musicians|Start [button: clickable]|Part: right-hand|Next Part [button: clickable]", w.Seen("Level Loadout Popup(Clone)/"));
         w.Do("click Next Part", "click Next Part");
-        Assert.Contains("Part: right-hand", Seen(w, "Level Loadout Popup(Clone)/"));
+        Assert.Contains("Part: right-hand", w.Seen("Level Loadout Popup(Clone)/"));
         w.Do("click Next Part", "click Start", "wait 3");
         Assert.True(w.Logged("GET_TRACK_BY_ID {\"identifier\":\"normal\"}"));
         TrackManager track = w.Find<TrackManager>();
@@ -65,22 +55,22 @@ public class LevelTests
         w.Do("click Premium Play#2", "wait 1");
         PurchasePopupPanel popup = w.Find<PurchasePopupPanel>();
         Assert.Same(popup.coinSprite, popup.currencyImage.overrideSprite);
-        Assert.Equal("Title: Are you sure to purchase \"Coin Premium Level\"?|Cancel Purchase [button: clickable]|Confirm Purchase [button: clickable]|Amount: 1,000", Seen(w, "Purchase Popup(Clone)/"));
+        Assert.Equal("Title: Are you sure to purchase \"Coin Premium Level\"?|Cancel Purchase [button: clickable]|Confirm Purchase [button: clickable]|Amount: 1,000", w.Seen("Purchase Popup(Clone)/"));
         int levels = w.Count("GET_ALL_LEVELS"), player = w.Count("AccountDetailsRequest");
         w.Do("click Confirm Purchase", "wait 1");
         Assert.True(w.Logged("PURCHASE_LEVEL {\"LEVEL_ID\":\"premium-coin\",\"CURRENCY\":\"coin\"}"));
-        Assert.Equal("Title: Purchase completed|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Purchase completed|OK [button: clickable]", w.Seen("Popup(Clone)/"));
         w.Do("click OK", "wait 1");
         Assert.Equal((levels + 1, player + 1), (w.Count("GET_ALL_LEVELS"), w.Count("AccountDetailsRequest")));
 
         w.Do("click Premium Play#3", "wait 1");
         popup = w.Find<PurchasePopupPanel>();
         Assert.Same(popup.diamondSprite, popup.currencyImage.overrideSprite);
-        Assert.Contains("Amount: 500", Seen(w, "Purchase Popup(Clone)/"));
+        Assert.Contains("Amount: 500", w.Seen("Purchase Popup(Clone)/"));
         w.Do("click Confirm Purchase", "wait 1");
-        Assert.Equal("Title: Not enough diamonds. Purchase cancelled|OK [button: clickable]", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("Title: Not enough diamonds. Purchase cancelled|OK [button: clickable]", w.Seen("Popup(Clone)/"));
         w.Do("click OK", "wait 1", "click Premium Play#3", "wait 1", "click Cancel Purchase", "wait 1");
-        Assert.Equal("", Seen(w, "Popup(Clone)/"));
+        Assert.Equal("", w.Seen("Popup(Clone)/"));
         Assert.Equal(2, w.Count("PURCHASE_LEVEL"));
         Assert.Equal((levels + 1, player + 1), (w.Count("GET_ALL_LEVELS"), w.Count("AccountDetailsRequest")));
     }

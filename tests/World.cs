@@ -109,6 +109,16 @@ public sealed class World : IDisposable
         Host.ResourcesFolder = resources;
     }
 
+    // The shown lines under a path, each cut to its last object's name: "Title: Welcome|...".
+    public string Seen(string under)
+    {
+        return string.Join("|", Show().Split('\n').Where(l => l.Contains(under)).Select(l =>
+        {
+            int end = new[] { l.IndexOf(": "), l.IndexOf(" ["), l.Length }.Where(i => i >= 0).Min();
+            return l.Substring(l.LastIndexOf('/', end - 1) + 1);
+        }));
+    }
+
     public T Find<T>() where T : Component
     {
         return All<T>().LastOrDefault();
