@@ -94,6 +94,8 @@ public class LevelTests
             Assert.Equal((4.5f, 2.25f, 2, LanePosition.Right), (note.noteEvent, note.spawnPosition, note.displayBar, note.lanePosition));
         }
         Assert.Equal(0, Track.CreateTrackFromJsonData("{\"tsNumerator\":4,\"parts\":[]}").beatPerBar);
+        Track halfTime = Track.CreateTrackFromJsonData("{\"tsNumerator\":2,\"tsDenominator\":2,\"parts\":[{\"partName\":\"p\",\"notes\":[{\"bar\":1,\"offset\":1,\"position\":0,\"noteType\":\"normal\",\"pitch\":48}]}]}");
+        Assert.Equal((4, 5f), (halfTime.beatPerBar, halfTime.parts.Single().notes.Single().noteEvent));
         GameLevel level = GameLevel.CreateGameLevelFromJson("level");
         Assert.Equal(("waltz", "Waltz", "event", 4, 30, "left-hand", 0), (level.identifier, level.name, level.type, level.requiredLevel, level.rewardCoin, level.parts.Single(), level.difficultyCode));
     }

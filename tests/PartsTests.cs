@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class PartsTests
@@ -98,5 +99,26 @@ public class PartsTests
         Expect(2);
         select.Send("left");
         Expect(1);
+    }
+
+    [Fact]
+    public void J30_FloatingAnimatedText_plays_Popup_when_enabled_and_hides_4_s_later()
+    {
+        using var w = new World(start: false);
+        GameObject go = new GameObject("Floating Text");
+        go.SetActive(false);
+        FloatingAnimatedText text = go.AddComponent<FloatingAnimatedText>();
+        text.animator = go.AddComponent<Animator>();
+        text.textLabel = go.AddComponent<Text>();
+        for (int i = 0; i < 2; i++)
+        {
+            text.animator.lastState = null;
+            go.SetActive(true);
+            Assert.Equal("Popup", text.animator.lastState);
+            Host.Run(3.9f);
+            Assert.True(go.activeSelf);
+            Host.Run(0.2f);
+            Assert.False(go.activeSelf);
+        }
     }
 }

@@ -10,6 +10,8 @@ namespace UnityEngine
     {
         public static string ResourcesFolder = Environment.GetEnvironmentVariable("RESOURCES_DIR") ?? Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string PlayerPrefsFile = Environment.GetEnvironmentVariable("PLAYERPREFS_FILE") ?? "playerprefs.json";
+        public static NetworkReachability InternetReachability = Enum.TryParse(Environment.GetEnvironmentVariable("INTERNET_REACHABILITY"), out NetworkReachability reachability) ? reachability : NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static bool DebugBuild = Environment.GetEnvironmentVariable("DEBUG_BUILD") == "1";
         public static TextWriter LogWriter = Console.Error;
         public static event Action<string> Logged;
         public static event Action Resetting;
@@ -88,10 +90,10 @@ namespace UnityEngine
             SceneManager.Clear();
             Application.version = "1.0";
             Application.targetFrameRate = -1;
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Application.internetReachability = InternetReachability;
             Screen.width = 1125;
             Screen.height = 2436;
-            Debug.isDebugBuild = false;
+            Debug.isDebugBuild = DebugBuild;
             Random.InitState(0);
             PlayerPrefs.loaded = false;
             Resetting?.Invoke();
@@ -349,7 +351,7 @@ namespace UnityEngine
     {
         public static string version = "1.0";
         public static int targetFrameRate = -1;
-        public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static NetworkReachability internetReachability = Host.InternetReachability;
     }
 
     public static class Screen
@@ -360,7 +362,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild = false;
+        public static bool isDebugBuild = Host.DebugBuild;
 
         public static void Log(object message)
         {

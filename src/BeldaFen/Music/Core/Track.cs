@@ -19,7 +19,7 @@ namespace BeldaFen.Music.Core
             {
                 if (tsDenominator != 0)
                 {
-                    return tsNumerator / (tsDenominator / 4);
+                    return tsNumerator * 4 / tsDenominator;
                 }
 
                 return 0;
