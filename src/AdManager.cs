@@ -55,7 +55,7 @@ public class AdManager : MonoBehaviour {
 
     /// <summary>
     /// Guards the diamond grant, so repeated reward events during a pending backend call do not
-    /// grant twice. It is cleared only when the backend answers without errors.
+    /// grant twice. It is cleared when the backend answers, with or without errors.
     /// </summary>
     private bool isRewarded = false;
 
@@ -124,8 +124,8 @@ public class AdManager : MonoBehaviour {
     #region Banner
 
     /// <summary>
-    /// Creates a fresh BannerView on each call. initializeAds calls this on each Menu load, after a
-    /// Game load has destroyed the previous view.
+    /// Creates a fresh BannerView on each call. initializeAds calls this on each Menu load, after the
+    /// load of any other scene has destroyed the previous view.
     /// </summary>
     private void RequestBanner()
     {
@@ -341,6 +341,7 @@ public class AdManager : MonoBehaviour {
                     }
                     isRewarded = false;
 				} else {
+                    isRewarded = false;
 				}
 			});
         }
@@ -384,9 +385,9 @@ public class AdManager : MonoBehaviour {
         rewardedVideoAdUnitId = androidRewardedVideoAdUnitId;
         
         if (enableBanner) {
-            // On entering Game, handlers are removed before Destroy, so the discarded view no
-            // longer calls into this object.
-            if (scene.name.Equals("Game") && bannerView != null)
+            // On entering any scene but Menu, handlers are removed before Destroy, so the discarded
+            // view no longer calls into this object.
+            if (!scene.name.Equals("Menu") && bannerView != null)
             {
                 Debug.Log("Destroy banner view");
                 bannerView.OnAdLoaded -= HandleBannerLoaded;
@@ -398,8 +399,7 @@ public class AdManager : MonoBehaviour {
                 bannerView.Destroy();
             }
 
-            // Each Menu load requests a new banner. Scenes named neither Menu nor Game leave the
-            // banner as it is.
+            // Each Menu load requests a new banner.
             if (scene.name.Equals("Menu"))
             {
                 RequestBanner();

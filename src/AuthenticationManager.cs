@@ -114,6 +114,11 @@ public class AuthenticationManager : MonoBehaviour
                     Debug.Log("GSM| Unable To Reach GameSparks...");
                     GS.Disconnect();
                 }
+                else
+                {
+                    popupPanel.Close();
+                    PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
+                }
             }
         });
     }
@@ -224,6 +229,11 @@ public class AuthenticationManager : MonoBehaviour
                     Debug.Log("GSM| Unable To Reach GameSparks...");
                     GS.Disconnect();
                 }
+                else
+                {
+                    fullpagePopupPanel.Close();
+                    PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
+                }
             }
         });
     }
@@ -315,6 +325,8 @@ public class AuthenticationManager : MonoBehaviour
                             else
                             {
                                 Debug.LogWarning(fbauth_response.Errors.JSON);
+                                popupPanel.Close();
+                                PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
                             }
                         });
                     }

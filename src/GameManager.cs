@@ -261,11 +261,19 @@ public class GameManager : MonoBehaviour
                   }
                   else
                   {
-                      // Only a timeout error is reported; any error leaves no popup and no return
-                      // to the menu.
+                      // A timeout goes to SentTimeout; any other error shows a notification whose
+                      // button returns to the menu.
                       if (response.Errors.GetString("error") == "timeout")
                       {
                           GameSparksManager.Instance.SentTimeout();
+                      }
+                      else
+                      {
+                          NotificationPopupPanel popup = PopupSpawner.Instance.SpawnNotificationPopup("Server error. Please try again.");
+                          popup.button.onClick.AddListener(() =>
+                          {
+                              Quit();
+                          });
                       }
                   }
 

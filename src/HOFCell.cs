@@ -46,7 +46,7 @@ public class HOFCell : MonoBehaviour
         {
             if (hofStat.scorePerHitRank == -1)
             {
-                rankText.text = "-1";
+                rankText.text = "-";
             }
             else
             {
@@ -65,7 +65,7 @@ public class HOFCell : MonoBehaviour
         {
             if (hofStat.accuracyRank == -1)
             {
-                rankText.text = "-1";
+                rankText.text = "-";
             }
             else
             {

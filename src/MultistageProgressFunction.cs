@@ -47,7 +47,7 @@ public class MultistageProgressFunction : IProgressFunction
     {
         if (currentFillAmount < stages[currentStage])
         {
-            stageTs[currentStage] += (1f / progressDuration) / (float)Application.targetFrameRate * totalStages;
+            stageTs[currentStage] += (1f / progressDuration) * Time.deltaTime * totalStages;
 
             if (currentStage == 0)
             {

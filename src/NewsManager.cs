@@ -51,8 +51,8 @@ public class NewsManager : MonoBehaviour {
 	private void ShowNews(object sender, List<News> newsList)
 	{
 		this.newsList = newsList;
-		// Earlier cells are not removed here, so each fetch adds a further set of cells;
-		// DestroyAllNewsCells is the method that removes them.
+		// Earlier cells are removed first, so each fetch shows one set of cells.
+		DestroyAllNewsCells();
 		for (int i = 0; i < newsList.Count; i++)
 		{
 			NewsCell newsCell = menuUIController.createNewsCell();

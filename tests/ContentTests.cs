@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -22,12 +23,12 @@ public class ContentTests
         w.Restart();
         w.Do("wait 12", "click Hall of Fame", "wait 1");
         Assert.Equal("", w.Seen("Table/HOF Cell"));
-        Assert.Equal("Rank: -|Name: Newbie|Stat: 0|Rank: -1|Name: Newbie|Stat: -|Rank: -1|Name: Newbie|Stat: -", w.Seen("/Own "));
+        Assert.Equal("Rank: -|Name: Newbie|Stat: 0|Rank: -|Name: Newbie|Stat: -|Rank: -|Name: Newbie|Stat: -", w.Seen("/Own "));
         Assert.Equal("Updated Time: Play more games to participate in global leaderboard", w.Seen("/Updated Time"));
     }
 
     [Fact]
-    public void J9_News_cells_with_details_open_a_popup_and_without_are_not_clickable()
+    public void J9_News_cells_with_details_open_a_popup_without_are_not_clickable_and_a_refetch_replaces_them()
     {
         using var w = new World();
         w.SignIn();
@@ -40,6 +41,10 @@ public class ContentTests
         w.Do("click Close News", "wait 1");
         Assert.Equal("refused: not interactable\n", w.Do("click News Cell(Clone)#2", "wait 1"));
         Assert.Equal("", w.Seen("Popup(Clone)/"));
+        BeldaFen.RhythmGame.ContentLoader.Instance.isFetchedNews = false;
+        BeldaFen.RhythmGame.ContentLoader.Instance.FetchNews();
+        w.Do("wait 1");
+        Assert.Equal(2, w.All<NewsCell>().Count(c => c.gameObject.activeInHierarchy));
     }
 
     [Fact]
@@ -71,7 +76,7 @@ public class ContentTests
     }
 
     [Fact]
-    public void J11_Rewarded_video_badge_reward_reason_music_paused_and_no_ad_unit_id()
+    public void J11_Rewarded_video_badge_reward_reason_music_paused_an_error_reply_and_no_ad_unit_id()
     {
         using var w = new World();
         w.SignIn();
@@ -92,10 +97,18 @@ public class ContentTests
         Assert.Equal("Title: You got 5 diamonds for watching the video.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
         Assert.Equal("Rewarded Ad [button: locked by CanvasGroup \"Main Canvas\"]|Watch Ad [button: locked by CanvasGroup \"Main Canvas\"]", w.Seen("/Rewarded Ad"));
 
+        string reward = File.ReadAllText(Path.Combine(GameSparks.Core.GS.ServerFolder, "REWARD_DIAMONDS.json"));
+        w.Reply("REWARD_DIAMONDS", World.Error);
+        w.Do("click OK", "wait 1", "click Watch Ad", "wait 2");
+        Assert.Equal("", w.Seen("Popup(Clone)/"));
+        w.Reply("REWARD_DIAMONDS", reward);
+        w.Do("click Watch Ad", "wait 2");
+        Assert.Equal("Title: You got 5 diamonds for watching the video.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
+
         w.Find<AdManager>().rewardedVideoAdUnitId = "";
         w.Do("click OK", "wait 1", "click Rewarded Ad", "wait 1");
         Assert.Equal("Title: Rewarded video currently not available. Please try again later.|OK [button: clickable]", w.Seen("Popup(Clone)/"));
-        Assert.Equal(1, w.Count("REWARD_DIAMONDS"));
+        Assert.Equal(3, w.Count("REWARD_DIAMONDS"));
     }
 
     [Fact]

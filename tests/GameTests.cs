@@ -63,6 +63,7 @@ public class GameTests
             w.Do("wait 0.2");
             Assert.Contains("Main Canvas/Count In: 12\n", w.Show());
             Assert.Equal(1, w.Count("[audio] play count-in-blip"));
+            Assert.True(w.Logged("[audio] play song at "));
             Tile[] tiles = w.All<Tile>().Where(t => t.gameObject.activeInHierarchy).ToArray();
             Assert.Equal(new[] { 0, 1, 2, 3, 0 }, tiles.Select(t => t.lanePosition));
             Assert.All(tiles, t => Assert.Equal(track.lanes[t.lanePosition].position.x, t.transform.position.x));
@@ -216,13 +217,13 @@ public class GameTests
     }
 
     [Fact]
-    public void J23_Game_over_at_HP_0_clears_tiles_and_Done_without_ad_goes_to_Menu_and_a_COMPLETE_LEVEL_timeout_to_Launcher()
+    public void J23_Game_over_at_HP_0_clears_tiles_and_Done_without_ad_goes_to_Menu_a_COMPLETE_LEVEL_timeout_to_Launcher_and_an_error_to_Menu()
     {
         string complete = File.ReadAllText(Path.Combine(GS.ServerFolder, "COMPLETE_LEVEL.json")).Replace("\"showAd\": true", "\"showAd\": false");
-        foreach (bool timeout in new[] { false, true })
+        foreach (string reply in new[] { complete, null, World.Error })
         {
             using var w = new World();
-            w.Reply("COMPLETE_LEVEL", timeout ? null : complete);
+            w.Reply("COMPLETE_LEVEL", reply);
             w.SignIn();
             w.Do("click Event Play", "wait 0.5", "click Next Part", "click Start", "wait 4");
             TrackManager track = w.Find<TrackManager>();
@@ -236,7 +237,14 @@ public class GameTests
             Assert.DoesNotContain(w.All<Tile>(), t => t.gameObject.activeInHierarchy);
             Assert.Equal("[GameSparks] LogEventRequest COMPLETE_LEVEL {\"LEVEL_ID\":\"event\",\"PART_ID\":\"left-hand\",\"SCORE\":0,\"EXCELLENT\":0,\"GOOD\":0,\"FAIR\":0,\"MISSED\":0,\"VICTORY\":0}",
                 w.Log.Single(l => l.Contains("COMPLETE_LEVEL")));
-            if (timeout)
+            if (reply == World.Error)
+            {
+                Assert.Contains("Notification Popup(Clone)/Title: Server error. Please try again.", w.Show());
+                w.Do("click OK", "wait 3");
+                Assert.True(w.Logged("activeSceneChanged: Game -> Menu"));
+                continue;
+            }
+            if (reply == null)
             {
                 Assert.Contains("Fullpage Notification Popup(Clone)/Title: Server timeout. Please try again.", w.Show());
                 Assert.Equal("", Reward(w));

@@ -19,6 +19,8 @@ public class LauncherTests
     {
         using (var w = new World())
         {
+            // The progress follows game time, whatever the target frame rate (here the engine's default).
+            Application.targetFrameRate = -1;
             var texts = new List<string>();
             var fills = new List<float>();
             for (int i = 0; i < 18; i++)
@@ -51,7 +53,7 @@ public class LauncherTests
     }
 
     [Fact]
-    public void J2_Guest_sign_in_enters_menu_is_remembered_and_reports_maintenance_and_timeout()
+    public void J2_Guest_sign_in_enters_menu_is_remembered_and_reports_maintenance_timeout_and_a_failed_sign_in()
     {
         using (var w = new World())
         {
@@ -85,10 +87,20 @@ public class LauncherTests
                 Assert.Equal(0, PlayerPrefs.GetInt("device_auth"));
             }
         }
+        using (var w = new World())
+        {
+            w.Reply("DeviceAuthenticationRequest", World.Error);
+            w.SignIn();
+            Assert.Contains("Notification Popup(Clone)/Title: Failed to login", w.Show());
+            Assert.Contains("Main Canvas/Guest [button: clickable]", w.Do("click OK", "wait 0.1", "show"));
+            PlayerPrefs.SetInt("device_auth", 1);
+            w.Restart();
+            Assert.Contains("Notification Popup(Clone)/Title: Failed to login", w.Do("wait 8", "show"));
+        }
     }
 
     [Fact]
-    public void J3_Facebook_sign_in_enters_menu_and_later_launch_connects_by_itself()
+    public void J3_Facebook_sign_in_enters_menu_later_launch_connects_by_itself_and_a_failed_connect_is_reported()
     {
         using (var w = new World())
         {
@@ -110,6 +122,12 @@ public class LauncherTests
             w.Do("wait 4.5");
             Assert.True(InMenu(w));
             Assert.False(w.Logged("DeviceAuthenticationRequest"));
+        }
+        using (var w = new World())
+        {
+            w.Reply("FacebookConnectRequest", World.Error);
+            Assert.Contains("Notification Popup(Clone)/Title: Failed to login", w.Do("wait 9", "click Facebook", "wait 1", "show"));
+            Assert.Contains("Main Canvas/Facebook [button: clickable]", w.Do("click OK", "wait 0.1", "show"));
         }
     }
 }

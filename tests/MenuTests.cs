@@ -97,6 +97,19 @@ public class MenuTests
     }
 
     [Fact]
+    public void J15_A_failed_Facebook_link_closes_the_status_popup_with_a_notice()
+    {
+        foreach (var (signIn, failing) in new[] { ("Guest", "FacebookConnectRequest"), ("Guest", "PLAYER_INIT"), ("Facebook", "PLAYER_INIT") })
+        {
+            using var w = new World();
+            w.Reply(failing, World.Error);
+            w.Do("wait 9", "click " + signIn, "wait 4");
+            Assert.Contains("Notification Popup(Clone)/Title: Failed to login", w.Do("click Settings", "click Connect Facebook", "wait 1", "show"));
+            Assert.Contains("Settings Screen/Connect Facebook [button: clickable]", w.Do("click OK", "wait 0.1", "show"));
+        }
+    }
+
+    [Fact]
     public void J16_Logout_says_so_and_returns_to_launcher_logged_out()
     {
         using var w = new World();

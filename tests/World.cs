@@ -16,6 +16,9 @@ public sealed class World : IDisposable
     static readonly string defaultServer = GS.ServerFolder;
     static readonly string defaultResources = Host.ResourcesFolder;
 
+    // An error reply other than a timeout, as from a failing server script.
+    public const string Error = "{\"error\":{\"DETAILS\":\"UNRECOGNISED\"}}";
+
     public readonly List<string> Log = new List<string>();
     readonly string folder = Path.Combine(Path.GetTempPath(), "rhythm-test-" + Guid.NewGuid().ToString("N"));
 

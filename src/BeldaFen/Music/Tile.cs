@@ -54,7 +54,7 @@ namespace BeldaFen.Music {
             float outlineOpacity = Mathf.Lerp(0f, 1f, opacity);
             outlinesr.color = new Color(outlinesr.color.r, outlinesr.color.g, outlinesr.color.b, outlineOpacity);
 
-            if (transform.position.y == removePosition.position.y) {
+            if (transform.position.y <= removePosition.position.y) {
                 isPassedActivator = true;
                 outlinesr.color = new Color(outlinesr.color.r, outlinesr.color.g, outlinesr.color.b, 0f);
             }

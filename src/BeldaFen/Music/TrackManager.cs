@@ -179,9 +179,6 @@ namespace BeldaFen.Music {
 
             DownloadTrack(currentGameLevel.identifier);
             
-            AudioClip clip = (AudioClip)Resources.Load("audio/" + currentTrack.audioFile);
-            audioSource.clip = clip;
-            
             _synthesizer = transform.Find("Synthesizer").GetComponent<Synthesizer>();
 
 
@@ -330,6 +327,8 @@ namespace BeldaFen.Music {
                 if (!response.HasErrors) {
                     GSData gsData = response.ScriptData.GetGSData("response").GetGSData("track");
                     currentTrack = Track.CreateTrackFromJsonData(gsData.JSON);
+                    AudioClip clip = (AudioClip)Resources.Load("audio/" + currentTrack.audioFile);
+                    audioSource.clip = clip;
 
                     InitializeTrack();
 
@@ -417,7 +416,7 @@ namespace BeldaFen.Music {
         }
 
         private void KillAllTiles(){
-            for(int i=0; i<tiles.Count; i++){
+            for(int i=tiles.Count-1; i>=0; i--){
                 GameObject tile = tiles[i];
                 Destroy(tile);
                 tiles.RemoveAt(i);

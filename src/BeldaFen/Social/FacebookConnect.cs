@@ -97,13 +97,18 @@ namespace BeldaFen.Social
                     new LogEventRequest()
                         .SetEventKey("PLAYER_INIT")
                         .Send((response) => {
-                            // The popup closes, two seconds later, only when the event succeeds;
-                            // on an error it stays open and the button stays clickable.
+                            // The popup closes two seconds later when the event succeeds; on an
+                            // error it closes at once with a notice, and the button stays clickable.
                             if (!response.HasErrors)
                             {
                                 popupPanel.CloseWithDelay(2f);
                                 Refresh();
                                 connectButton.interactable = false;
+                            }
+                            else
+                            {
+                                popupPanel.Close();
+                                PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
                             }
                         });
                 }
@@ -152,13 +157,20 @@ namespace BeldaFen.Social
                                                            UnityEngine.PlayerPrefs.SetInt("device_auth", 0);
                                                            BeldaFen.RhythmGame.ContentLoader.Instance.FetchHOFData();
                                                        }
+                                                       else
+                                                       {
+                                                           popupPanel.Close();
+                                                           PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
+                                                       }
                                                    });
                                         }
                                       else
                                       {
-                                          // A failed GameSparks connect only logs the error JSON
-                                          // and leaves the status popup open.
+                                          // A failed GameSparks connect logs the error JSON and
+                                          // replaces the status popup by a notification popup.
                                           UnityEngine.Debug.LogWarning(fbauth_response.Errors.JSON);
+                                          popupPanel.Close();
+                                          PopupSpawner.Instance.SpawnNotificationPopup("Failed to login");
                                       }
                               });
                         }
