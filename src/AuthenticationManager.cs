@@ -37,7 +37,7 @@ public class AuthenticationManager : MonoBehaviour
         }
         else
         {
-            FullpageStatusPopupPanel panel = PopupSpawner.Instance.SpawnFullpageStatusPopup("No internet connection. Please make sure your device is connected.");
+            PopupSpawner.Instance.SpawnFullpageStatusPopup("No internet connection. Please make sure your device is connected.");
         }
     }
 
@@ -69,10 +69,9 @@ public class AuthenticationManager : MonoBehaviour
             if (!device_response.HasErrors)
             {
                 Debug.Log("Device Authenticated...");
-                FullpageStatusPopupPanel tmp = popupPanel as FullpageStatusPopupPanel;
-                if (tmp != null)
+                if (popupPanel != null)
                 {
-                    tmp.titleText.text = "Loading...";
+                    popupPanel.titleText.text = "Loading...";
                 }
                 else
                 {
@@ -185,10 +184,9 @@ public class AuthenticationManager : MonoBehaviour
             if (!device_response.HasErrors)
             {
                 Debug.Log("Device Authenticated...");
-                LoadingPopupPanel tmp = fullpagePopupPanel as LoadingPopupPanel;
-                if (tmp != null)
+                if (fullpagePopupPanel != null)
                 {
-                    tmp.titleText.text = string.Empty;
+                    fullpagePopupPanel.titleText.text = string.Empty;
                 }
                 else
                 {
@@ -264,10 +262,9 @@ public class AuthenticationManager : MonoBehaviour
             Debug.Log("Logging Into Facebook...");
             if (FB.IsLoggedIn)
             {
-                FullpageStatusPopupPanel tmp = popupPanel as FullpageStatusPopupPanel;
-                if (tmp != null)
+                if (popupPanel != null)
                 {
-                    tmp.titleText.text = "Loading...";
+                    popupPanel.titleText.text = "Loading...";
                 }
                 else
                 {
@@ -294,10 +291,9 @@ public class AuthenticationManager : MonoBehaviour
                                         int status_code = response.ScriptData.GetInt("status").Value;
                                         if (status_code == 200)
                                         {
-                                            FullpageStatusPopupPanel tmpx = popupPanel as FullpageStatusPopupPanel;
-                                            if (tmpx != null)
+                                            if (popupPanel != null)
                                             {
-                                                tmpx.titleText.text = "The slimes remember you.\nPlease wait.";
+                                                popupPanel.titleText.text = "The slimes remember you.\nPlease wait.";
                                             }
                                             else
                                             {

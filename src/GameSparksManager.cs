@@ -101,7 +101,7 @@ public class GameSparksManager : MonoBehaviour
 
                 // created_time counts milliseconds since the Unix epoch in UTC; 86400000 gives
                 // 1970/01/02 0:00:00 UTC, which is then shown in the device's local time.
-                double epoch = (double)response.ScriptData.GetLong("created_time").Value;
+                double epoch = response.ScriptData.GetLong("created_time").Value;
                 DateTime d = new System.DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                 d = d.AddMilliseconds(epoch);
                 menuUIController.playerStatsPanel.dateJoinedText.text = string.Format("Played since {0:yyyy/MM/dd H:mm:ss}", d.ToLocalTime());

@@ -155,8 +155,6 @@ public class IAPManager : MonoBehaviour, IStoreListener
         // Only purchases that carry a receipt are forwarded; the receipt is parsed as Google Play
         // purchase data and sent to GameSparks with its signature.
         if (e.purchasedProduct.hasReceipt) {
-            var googleReceiptWrapper = MiniJSON.Json.Deserialize(e.purchasedProduct.receipt) as Dictionary<string, object>;
-
 			var purchaseData = new GooglePurchaseData (e.purchasedProduct.receipt);
 
 			new GameSparks.Api.Requests.GooglePlayBuyGoodsRequest()

@@ -22,7 +22,7 @@ public class ObjectPooler : MonoBehaviour {
 
         for (int i = 0; i < itemsToPool.Count; i++) {
             for (int n = 0; n < itemsToPool[i].amountToPool; n++) {
-                GameObject obj = (GameObject)Instantiate(itemsToPool[i].objectToPool);
+                GameObject obj = Instantiate(itemsToPool[i].objectToPool);
                 obj.SetActive(false);
                 pooledObjects.Add(obj);
             }
@@ -46,7 +46,7 @@ public class ObjectPooler : MonoBehaviour {
 
         for (int j = 0; j < itemsToPool.Count; j++) {
             if (itemsToPool[j].objectToPool.tag == tag && itemsToPool[j].shouldExpand) {
-                GameObject obj = (GameObject)Instantiate(itemsToPool[j].objectToPool);
+                GameObject obj = Instantiate(itemsToPool[j].objectToPool);
                 obj.SetActive(false);
                 pooledObjects.Add(obj);
                 return obj;

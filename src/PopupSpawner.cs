@@ -69,7 +69,7 @@ public class PopupSpawner : MonoBehaviour
     public StatusPopupPanel SpawnStatusPopup(string title)
     {
         GameObject newStatusPopup = Instantiate(
-            statusPopupPrefab) as GameObject;
+            statusPopupPrefab);
         newStatusPopup.transform.SetParent(
             this.transform, false);
 
@@ -86,7 +86,7 @@ public class PopupSpawner : MonoBehaviour
     public FullpageStatusPopupPanel SpawnFullpageStatusPopup(string title)
     {
         GameObject newFullpageStatusPopup = Instantiate(
-            fullpageStatusPopupPrefab) as GameObject;
+            fullpageStatusPopupPrefab);
         newFullpageStatusPopup.transform.SetParent(
             this.transform, false);
 
@@ -103,7 +103,7 @@ public class PopupSpawner : MonoBehaviour
     public FullpageNotificationPopupPanel SpawnFullpageNotificationPopup(string title)
     {
         GameObject newFullpageNotificationPopup = Instantiate(
-            fullpageNotificationPopupPrefab) as GameObject;
+            fullpageNotificationPopupPrefab);
         newFullpageNotificationPopup.transform.SetParent(
             this.transform, false);
 
@@ -120,7 +120,7 @@ public class PopupSpawner : MonoBehaviour
     public LoadingPopupPanel SpawnFullpageLoadingPopup(string title)
     {
         GameObject newFullpageLoadingPopup = Instantiate(
-            fullpageLoadingPopupPrefab) as GameObject;
+            fullpageLoadingPopupPrefab);
         newFullpageLoadingPopup.transform.SetParent(
             this.transform, false);
 
@@ -137,7 +137,7 @@ public class PopupSpawner : MonoBehaviour
     public NotificationPopupPanel SpawnNotificationPopup(string title)
     {
         GameObject newNotificationPopup = Instantiate(
-            notificationPopupPrefab) as GameObject;
+            notificationPopupPrefab);
         newNotificationPopup.transform.SetParent(
             this.transform, false);
 
@@ -154,7 +154,7 @@ public class PopupSpawner : MonoBehaviour
     public NewsPopupPanel SpawnNewsPopup(string title)
     {
         GameObject newNewsPopup = Instantiate(
-            newsPopupPrefab) as GameObject;
+            newsPopupPrefab);
         newNewsPopup.transform.SetParent(
             this.transform, false);
 
@@ -171,7 +171,7 @@ public class PopupSpawner : MonoBehaviour
     public LevelRewardPopupPanel SpawnLevelRewardPopupPanel(string title)
     {
         GameObject newPopup = Instantiate(
-            levelRewardPopupPrefab) as GameObject;
+            levelRewardPopupPrefab);
         newPopup.transform.SetParent(
             this.transform, false);
 
@@ -188,7 +188,7 @@ public class PopupSpawner : MonoBehaviour
     public LevelLoadoutPopupPanel SpawnLevelloadoutPopupPanel(string title)
     {
         GameObject newPopup = Instantiate(
-            levelLoadoutPopupPrefab) as GameObject;
+            levelLoadoutPopupPrefab);
         newPopup.transform.SetParent(
             this.transform, false);
 
@@ -205,7 +205,7 @@ public class PopupSpawner : MonoBehaviour
     public PurchasePopupPanel SpawnPurchasePopupPanel(string title)
     {
         GameObject newPopup = Instantiate(
-            purchasePopupPrefab) as GameObject;
+            purchasePopupPrefab);
         newPopup.transform.SetParent(
             this.transform, false);
 
@@ -252,8 +252,7 @@ public class PopupSpawner : MonoBehaviour
     {
         for (int a = popups.Count - 1; a >= 0; a--)
         {
-            GameObject temp = popups[a] as GameObject;
-            Destroy(temp);
+            Destroy(popups[a]);
             popups.RemoveAt(a);
         }
     }
