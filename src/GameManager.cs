@@ -161,11 +161,11 @@ public class GameManager : MonoBehaviour
                       // The leaderboard comes from a separate request, so the popup is already
                       // shown when its score board is filled in; on an error the board stays as
                       // spawned.
-                      GameSparksManager.Instance.GetTopScores(identifier, currentPart, (response2) =>
+                      GameSparksManager.Instance.GetTopScores(identifier, currentPart, (topScoresResponse) =>
                         {
-                            if (!response2.HasErrors)
+                            if (!topScoresResponse.HasErrors)
                             {
-                                GSData data = response2.ScriptData.GetGSData(currentPart);
+                                GSData data = topScoresResponse.ScriptData.GetGSData(currentPart);
 
                                 List<GSData> tops;
                                 GSData self;

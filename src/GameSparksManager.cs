@@ -84,19 +84,19 @@ public class GameSparksManager : MonoBehaviour
                 menuUIController.playerNameText.text = playerData.playerName;
                 menuUIController.levelText.text = playerData.level.ToString();
 
-                // With previous mark 100, next mark 300 and total 150, diff is 200, otherDiff 50
-                // and diffOther 150, so both bars fill to 0.25.
-                int diff = playerData.nextLevelExpMark - playerData.previousLevelExpMark;
-                int otherDiff = playerData.totalExp - playerData.previousLevelExpMark;
-                int diffOther = playerData.nextLevelExpMark - playerData.totalExp;
+                // With previous mark 100, next mark 300 and total 150, levelExpRange is 200,
+                // levelExpGained 50 and expNeeded 150, so both bars fill to 0.25.
+                int levelExpRange = playerData.nextLevelExpMark - playerData.previousLevelExpMark;
+                int levelExpGained = playerData.totalExp - playerData.previousLevelExpMark;
+                int expNeeded = playerData.nextLevelExpMark - playerData.totalExp;
 
-                float ratio = (float)otherDiff / (float)diff;
+                float ratio = (float)levelExpGained / (float)levelExpRange;
                 menuUIController.XPBar.fillAmount = ratio;
 
                 menuUIController.playerStatsPanel.playerNameText.text = playerData.playerName;
                 menuUIController.playerStatsPanel.levelText.text = string.Format("{0}", playerData.level.ToString());
                 menuUIController.playerStatsPanel.expText.text = string.Format("{0} / {1}", playerData.totalExp, playerData.nextLevelExpMark);
-                menuUIController.playerStatsPanel.expNeededText.text = string.Format("{0} exp points required to level up", diffOther);
+                menuUIController.playerStatsPanel.expNeededText.text = string.Format("{0} exp points required to level up", expNeeded);
                 menuUIController.playerStatsPanel.expBar.fillAmount = ratio;
 
                 // created_time counts milliseconds since the Unix epoch in UTC; 86400000 gives

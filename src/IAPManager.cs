@@ -198,7 +198,7 @@ public class IAPManager : MonoBehaviour, IStoreListener
 	}
 
 
-	public void OnPurchaseFailed(Product i, PurchaseFailureReason p)
+	public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
 	{
         // Any open status popup is replaced by a failure notice; the failure reason is not shown.
         if (popupPanel != null)

@@ -137,12 +137,12 @@ public class LevelManager : MonoBehaviour
                     }
                     else
                     {
-                        bool isFree = false;
+                        bool hasPrice = false;
                         for (int j = 0; j < premiumLevelPriceListItems.Count; j++)
                         {
                             if (premiumLevelPriceListItems[j].Contains(levelItem.level.identifier))
                             {
-                                isFree = true;
+                                hasPrice = true;
                                 levelItem.button.GetComponentInChildren<Text>().text = premiumLevelPriceListItems[j].amount.ToString();
                                 if (premiumLevelPriceListItems[j].currency == "diamond")
                                 {
@@ -165,7 +165,7 @@ public class LevelManager : MonoBehaviour
                                 
                             }
                         }
-                        if (!isFree)
+                        if (!hasPrice)
                         {
                             levelItem.button.GetComponentInChildren<Text>().text = "Coming Soon";
                         }

@@ -177,9 +177,9 @@ public class MenuUIController : GenericMenuUIController {
 			HOFCell hofCell = newHOFCell.GetComponent<HOFCell>();
 			return hofCell;
 		}
-		GameObject o = Instantiate(hofCellPrefab, hofTotalScoreScrollTable.transform);
-		HOFCell h = o.GetComponent<HOFCell>();
-		return h;
+		GameObject defaultHOFCell = Instantiate(hofCellPrefab, hofTotalScoreScrollTable.transform);
+		HOFCell defaultCell = defaultHOFCell.GetComponent<HOFCell>();
+		return defaultCell;
 	}
 
     public override void ChangeScreen(int index)

@@ -56,11 +56,11 @@ public class PopupSpawner : MonoBehaviour
     {
     }
 
-    private void ChangeCanvas(Scene scene0, Scene scene1)
+    private void ChangeCanvas(Scene previousScene, Scene nextScene)
     {
         Debug.LogFormat(
             "SceneManager.activeSceneChanged: {0} -> {1}",
-            scene0.name, scene1.name);
+            previousScene.name, nextScene.name);
         mainCanvas = GameObject.Find("Main Canvas");
         KillAllPopups();
         checkLock();

@@ -160,8 +160,6 @@ namespace BeldaFen.Music {
         public List<TileActivator> activators;
         public TileCollector tileCollector;
 
-        static UnityEngine.Events.UnityAction du;
-
 
         void Awake() {
             if (instance == null) {
