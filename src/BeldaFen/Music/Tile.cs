@@ -41,7 +41,7 @@ namespace BeldaFen.Music {
         void OnEnable() {
             Color color;
             color = new Color();
-            ColorUtility.TryParseHtmlString(colorStrings[Random.Range(0, 6)], out color);
+            ColorUtility.TryParseHtmlString(colorStrings[Random.Range(0, colorStrings.Length)], out color);
 
             sr.color = color;
             outlinesr.color = color;
